@@ -176,8 +176,8 @@ namespace AutoVerUp
 				// Reset template state
 				_templateUrl = "";
 				_useTemplateNavigation = false;
-				// Hidden until NavigationCompleted, so the previous page or an unfilled template
-				// is not shown.
+				// Hidden until NavigationCompleted, or until the navigation fails to start, so the
+				// previous page or an unfilled template is not shown while loading.
 				WebView21.Visible = false;
 				LoadHtmlAsync();
 			}
@@ -278,6 +278,8 @@ namespace AutoVerUp
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
+				// No navigation will complete, so the view is shown here or it stays hidden.
+				WebView21.Visible = true;
 				ProjectData.ClearProjectError();
 			}
 		}

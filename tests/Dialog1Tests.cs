@@ -77,6 +77,9 @@ namespace AutoVerUp.Tests
 			string missing = new Uri(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html")).AbsoluteUri;
 			Assert.Equal("", ShowTemplate(missing, "<p>notice</p>", out output));
 			Assert.Equal("", output);
+
+			// A URL that the view refuses at once must not leave it hidden.
+			Assert.Equal("", ShowTemplate("template.html", "<p>notice</p>", out output));
 		}
 
 		private static Dialog1 NewDialog()

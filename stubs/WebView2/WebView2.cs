@@ -22,11 +22,17 @@ namespace Microsoft.Web.WebView2.Core
 
 		public void Navigate(string uri)
 		{
+			// As the runtime does, a URI that is not absolute is refused at once.
+			Uri target;
+			if (!Uri.TryCreate(uri, UriKind.Absolute, out target))
+			{
+				throw new ArgumentException("The URI must be absolute.", nameof(uri));
+			}
+
 			string page = "";
 			bool isSuccess = false;
 			try
 			{
-				Uri target = new Uri(uri);
 				if (target.IsFile)
 				{
 					page = File.ReadAllText(target.LocalPath);
