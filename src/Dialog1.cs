@@ -246,13 +246,11 @@ namespace AutoVerUp
 				WebView21.Height = Height - 83;
 				await WebView21.EnsureCoreWebView2Async(null, null);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(ex);
 				// Clearing the cached task lets the next EnsureWebViewInitializedAsync call start
 				// a fresh attempt instead of reusing this one.
 				_initializationTask = null;
-				ProjectData.ClearProjectError();
 			}
 		}
 
@@ -275,12 +273,10 @@ namespace AutoVerUp
 					WebView21.NavigateToString(_targetHtml);
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ProjectData.SetProjectError(ex);
 				// No navigation will complete, so the view is shown here or it stays hidden.
 				WebView21.Visible = true;
-				ProjectData.ClearProjectError();
 			}
 		}
 
@@ -313,10 +309,8 @@ namespace AutoVerUp
 					string script = "(function (html) { var walker = document.createTreeWalker(document, 128, null, false); var marker; while (marker = walker.nextNode()) { if (marker.nodeValue.trim() === 'INSERT_HERE') { var range = document.createRange(); range.selectNode(marker); marker.parentNode.replaceChild(range.createContextualFragment(html), marker); return true; } } return false; })(" + escaped + ");";
 					await WebView21.CoreWebView2.ExecuteScriptAsync(script);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					ProjectData.SetProjectError(ex);
-					ProjectData.ClearProjectError();
 				}
 			}
 
