@@ -321,8 +321,7 @@ namespace AutoVerUp
 
 		private void Dialog1_Resize(object sender, EventArgs e)
 		{
-			// Checked arithmetic, so an overflow here throws instead of wrapping.
-			WebView21.Height = checked(Height - 83);
+			WebView21.Height = Height - 83;
 		}
 
 		public Dialog1()
