@@ -287,8 +287,7 @@ namespace AutoVerUp
 		{
 			// Backslashes must be doubled first, or the escapes added afterwards would be doubled
 			// again; "</" is broken up so the literal cannot end an enclosing script element.
-			string escaped = value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\\n").Replace("\r", "\\n").Replace("\n", "\\n").Replace("</", "<\\/");
-			return escaped;
+			return value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\\n").Replace("\r", "\\n").Replace("\n", "\\n").Replace("</", "<\\/");
 		}
 
 		/// <summary>
